@@ -1,0 +1,7 @@
+public class Helper
+{
+    public static string EscapLng(string text)
+    {
+        return text;
+    }
+}

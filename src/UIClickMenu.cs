@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class UIClickMenu : MonoBehaviour
+{
+    public void Refresh()
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class UIDimmer : MonoBehaviour
+{
+    public static UIDimmer instance;
+
+    public void addExcludePanel(UIPanel panel)
+    {
+    }
+}
