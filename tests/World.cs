@@ -63,6 +63,8 @@ public class World : IDisposable
         SaveList();
         Global = Host.MakeScene(Uri, Uri);
         Run(() => Global.AssetBundleMgr != null && Global.AssetBundleMgr.GetObj<TextAsset>("main.lua") != null);
+        // Global runs main.lua when it resumes after the load, in the next frame.
+        PlayerLoop.RunFrame();
         return Global;
     }
 

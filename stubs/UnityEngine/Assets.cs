@@ -45,22 +45,22 @@ namespace UnityEngine
         {
             Dictionary<string, string> assets = new Dictionary<string, string>();
             string current = null;
-            StringBuilder content = new StringBuilder();
-            foreach (string line in text.Replace("\r", "").Split('\n'))
+            List<string> content = new List<string>();
+            foreach (string line in text.Replace("\r", "").TrimEnd('\n').Split('\n'))
             {
                 if (line.StartsWith("#asset "))
                 {
                     if (current != null)
-                        assets[current] = content.ToString();
+                        assets[current] = string.Join("\n", content);
                     current = line.Substring(7).Trim();
-                    content.Length = 0;
+                    content.Clear();
                 }
                 else if (current != null)
-                    content.Append(line).Append('\n');
+                    content.Add(line);
             }
             if (current == null)
                 return null;
-            assets[current] = content.ToString();
+            assets[current] = string.Join("\n", content);
             AssetBundle bundle = new AssetBundle();
             bundle.mAssets = assets;
             return bundle;
