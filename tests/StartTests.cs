@@ -159,7 +159,7 @@ public class StartTests
             w.Start("form = AddForm('UI/Form.prefab')");
             GameObject form = GameObject.Find("Main");
             List<object> heard = new List<object>();
-            EventManager.EventHandler handler = (QueuedAPICall.RequestData c, string err, List<object> data) => heard.Add(data[0]);
+            EventManager.EventHandler handler = (QueuedAPICall.RequestData c, string err, List<object> data) => heard.Add(data[1]);
             EventManager.AddListener("Test.Closing", handler);
             try
             {
@@ -174,10 +174,12 @@ public class StartTests
                 World.Run(() => !form.activeSelf);
                 Assert.False(form.activeSelf);
 
-                World.Lua("form:Show() form:AddButtonClickEvent('button', 'Test.Closing', {}) assert(form:IsNull() == false)");
+                World.Lua("local ok, err = pcall(AddForm) assert(not ok and string.find(err, 'Request 1 param'))");
+                World.Lua("form:Show() form:AddButtonClickEvent('button', 'Test.Closing', { n = { 1, 'x' } }) assert(form:IsNull() == false)");
                 GameObject button = GameObject.Find("button");
                 button.SendMessage("OnClick");
-                Assert.Single(heard);
+                Dictionary<object, object> n = (Dictionary<object, object>)((Dictionary<object, object>)Assert.Single(heard))["n"];
+                Assert.Equal(new object[] { 1.0, "x" }, new[] { n[1.0], n[2.0] });
                 World.Lua("form:CloseAlways()");
                 Assert.True(form.GetComponent<FormManagerMember>().IsClosing);
                 button.SendMessage("OnClick");

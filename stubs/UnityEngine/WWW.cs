@@ -20,15 +20,17 @@ namespace UnityEngine
         private volatile bool mDone;
         private Action<WWW> mOnDone;
 
-        public WWW(string url) : this(url, null)
+        public WWW(string url) : this(url, null, null)
         {
         }
 
-        private WWW(string url, Action<WWW> onDone)
+        private WWW(string url, Action<WWW> onDone, byte[] cached)
         {
             this.url = url;
             mOnDone = onDone;
-            if (url.StartsWith("file://"))
+            if (cached != null)
+                Finish(cached, null);
+            else if (url.StartsWith("file://"))
             {
                 try
                 {
@@ -68,7 +70,7 @@ namespace UnityEngine
         {
             byte[] cached;
             if (Caching.sCache.TryGetValue(url + "#" + version, out cached))
-                return new WWW("cache:" + url, null) { mBytes = cached, mError = null };
+                return new WWW(url, null, cached);
             return new WWW(url, www =>
             {
                 if (www.mError != null)
@@ -86,7 +88,7 @@ namespace UnityEngine
                     return;
                 }
                 Caching.sCache[url + "#" + version] = www.mBytes;
-            });
+            }, null);
         }
 
         public bool isDone
