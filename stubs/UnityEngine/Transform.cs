@@ -11,6 +11,8 @@ namespace UnityEngine
 
         public Vector3 localPosition;
         public Vector3 localScale = new Vector3(1f, 1f, 1f);
+        // Kept only: positions do not turn with it.
+        public Vector3 localEulerAngles;
 
         public Transform parent
         {
