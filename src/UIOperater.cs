@@ -525,8 +525,7 @@ public class UIOperater
         {
             LuaRunner.Assert(lua, false, ex.ToString());
         }
-        // Reports one result but pushes none.
-        return 1;
+        return 0;
     }
     #region SetName
     /// <summary>
@@ -2846,9 +2845,8 @@ public class UIOperater
         lua.PushCSharpFunction(RefreshClickMenu);
         lua.SetTable(method_table);
 
-        // The "BringForward" key is bound to BringForward2, so both names call the same function.
         lua.PushString("BringForward");
-        lua.PushCSharpFunction(BringForward2);
+        lua.PushCSharpFunction(BringForward);
         lua.SetTable(method_table);
 
         lua.PushString("BringForward2");
