@@ -28,9 +28,7 @@ namespace UniLua
     {
         int GetTop();
         void Pop(int n);
-        void PushValue(int index);
         void GetField(int index, string key);
-        void SetField(int index, string key);
         void SetTable(int index);
         void SetGlobal(string name);
         void NewTable();
@@ -103,24 +101,12 @@ namespace UniLua
             mStack.RemoveRange(mStack.Count - n, n);
         }
 
-        public void PushValue(int index)
-        {
-            mStack.Add(At(index));
-        }
-
         public void GetField(int index, string key)
         {
             DynValue t = At(index);
             if (t.Type != DataType.Table)
                 throw new ScriptRuntimeException("attempt to index a " + t.Type.ToLuaTypeString() + " value");
             mStack.Add(t.Table.Get(key));
-        }
-
-        public void SetField(int index, string key)
-        {
-            Table t = At(index).Table;
-            t.Set(key, At(-1));
-            Pop(1);
         }
 
         public void SetTable(int index)

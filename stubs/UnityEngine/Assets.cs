@@ -16,11 +16,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text;
-
-        public byte[] bytes
-        {
-            get { return Encoding.UTF8.GetBytes(text); }
-        }
     }
 
     public class Texture : Object

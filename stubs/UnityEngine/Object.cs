@@ -75,11 +75,6 @@ namespace UnityEngine
                 ((Component)obj).gameObject.RemoveComponent((Component)obj);
             obj.mDestroyed = true;
         }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            Destroy(obj);
-        }
     }
 
     public sealed class GameObject : Object

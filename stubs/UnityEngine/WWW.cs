@@ -106,11 +106,6 @@ namespace UnityEngine
             get { return mBytes; }
         }
 
-        public string text
-        {
-            get { return mBytes == null ? null : Encoding.UTF8.GetString(mBytes); }
-        }
-
         public AssetBundle assetBundle
         {
             get { return mBytes == null ? null : AssetBundle.Read(Encoding.UTF8.GetString(mBytes)); }
