@@ -121,7 +121,6 @@ public class StartTests
             box.transform.Find("Button").gameObject.SendMessage("OnClick");
             Assert.Null(GameObject.Find("MessageBox"));
             World.Run(() => abm != g.AssetBundleMgr && g.AssetBundleMgr.GetObj<TextAsset>("main.lua") != null);
-            PlayerLoop.RunFrame();
             World.Lua("assert(runs == 2)");
             abm = g.AssetBundleMgr;
 

@@ -63,8 +63,6 @@ public class World : IDisposable
         SaveList();
         Global = Host.MakeScene(Uri, Uri);
         Run(() => Global.AssetBundleMgr != null && Global.AssetBundleMgr.GetObj<TextAsset>("main.lua") != null);
-        // Global runs main.lua when it resumes after the load, in the next frame.
-        PlayerLoop.RunFrame();
         return Global;
     }
 

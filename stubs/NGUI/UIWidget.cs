@@ -77,7 +77,7 @@ public class UIButtonColor : MonoBehaviour
 {
     public Color hover = new Color(0.88f, 0.88f, 0.88f, 1f);
     public Color pressed = new Color(0.72f, 0.72f, 0.72f, 1f);
-    public Color mDefaultColor = Color.white;
+    private Color mDefaultColor = Color.white;
 
     public Color defaultColor
     {
@@ -89,7 +89,7 @@ public class UIButtonColor : MonoBehaviour
 public class UIButton : UIButtonColor
 {
     public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
-    public bool mIsEnabled = true;
+    private bool mIsEnabled = true;
 
     public bool isEnabled
     {

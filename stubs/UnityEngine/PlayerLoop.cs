@@ -131,6 +131,10 @@ namespace UnityEngine
             if (!more)
             {
                 c.mDone = true;
+                // A coroutine that waits for this one goes on at once, as in Unity.
+                foreach (Coroutine waiting in sRunning.ToArray())
+                    if (waiting.mWait == c && !waiting.mDone)
+                        Step(waiting);
                 return;
             }
             c.mWait = c.mRoutine.Current;
