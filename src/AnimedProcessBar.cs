@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Moves the UISlider on its object to a target value, frame by frame, after a delay. A UILabel
-/// under it shows the format filled with the current and the target value.
+/// under it shows the format filled with the current and the target value. The object's n-th bar
+/// drives its n-th UISlider and n-th UILabel.
 /// </summary>
 public class AnimedProcessBar : MonoBehaviour
 {
@@ -18,8 +19,10 @@ public class AnimedProcessBar : MonoBehaviour
 
     public void setTargetValue(float target, float delay, string format)
     {
-        mSlider = GetComponent<UISlider>();
-        mLabel = GetComponentInChildren<UILabel>();
+        int index = System.Array.IndexOf(gameObject.GetComponents<AnimedProcessBar>(), this);
+        UILabel[] labels = gameObject.GetComponentsInChildren<UILabel>();
+        mSlider = gameObject.GetComponents<UISlider>()[index];
+        mLabel = index < labels.Length ? labels[index] : null;
         mTarget = target;
         mDelay = delay;
         mFormat = format;

@@ -6,6 +6,7 @@ using UnityEngine;
 /// <summary>
 /// The experience bar animation: the bar fills from startVal to endVal; each whole level passed
 /// fills the bar and starts it again from 0. eventName is fired, with the table, when it ends.
+/// A new Init replaces the animation that is running.
 /// </summary>
 public class ExpAnimed : MonoBehaviour
 {
@@ -20,6 +21,7 @@ public class ExpAnimed : MonoBehaviour
         float startVal = (float)(double)table["startVal"];
         float endVal = (float)(double)table["endVal"];
         string eventName = (string)table["eventName"];
+        StopAllCoroutines();
         StartCoroutine(Play(bar, startVal, endVal, eventName, table, levelUpAudio, addExpAudio));
     }
 

@@ -53,7 +53,10 @@ public class FormManager : MonoBehaviour
 
     public static void doClose(GameObject form, bool force)
     {
-        form.GetComponent<FormManagerMember>().setVisible(false, !force);
+        FormManagerMember fmm = form.GetComponent<FormManagerMember>();
+        // While the close animation plays, the form is closing and takes no clicks.
+        fmm.IsClosing |= !force && form.GetComponent<Animation>() != null;
+        fmm.setVisible(false, !force);
     }
 
     public void AddBringForwardObjects(GameObject go)

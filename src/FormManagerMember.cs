@@ -13,6 +13,9 @@ public class FormManagerMember : MonoBehaviour
     /// 正在关闭
     public bool IsClosing;
 
+    /// CloseAlways: destroyed when closed
+    private bool mDestroying;
+
     void Awake()
     {
         AddTree(transform);
@@ -68,6 +71,7 @@ public class FormManagerMember : MonoBehaviour
     public void Show(Dictionary<string, string> param)
     {
         mParams = param;
+        IsClosing = mDestroying;
         setVisible(true, false);
     }
 
@@ -91,9 +95,9 @@ public class FormManagerMember : MonoBehaviour
     /// </summary>
     public void CloseAlways()
     {
-        if (IsClosing)
+        if (mDestroying)
             return;
-        IsClosing = true;
+        mDestroying = IsClosing = true;
         FormManager.Ins().StartCoroutine(CloseThenDestroy());
     }
 

@@ -94,6 +94,13 @@ public class Global : MonoBehaviour
     public void ShowReloginMessageBox(string title, string text, string button)
     {
         Debug.LogError(title + ": " + text);
-        ShowMessageBox(title, text, button, delegate { StartCoroutine(Load()); });
+        ShowMessageBox(title, text, button, delegate
+        {
+            // Starting over: the forms made so far go, so that main.lua makes them once.
+            foreach (FormManagerMember form in FormManager.Ins().gameObject.GetComponentsInChildren<FormManagerMember>())
+                Destroy(form.gameObject);
+            FormManager.Ins().formPrefabs.Clear();
+            StartCoroutine(Load());
+        });
     }
 }

@@ -21,8 +21,9 @@ Ops/send/name UIInput value=Ann
 Ops/send/mail UIInput value=a@b
 Ops/colors UIButtonColor UIButtonColor
 Ops/bar UISlider UISlider
-Ops/abar UISlider AnimedProcessBar
+Ops/abar UISlider UISlider value=0.6 AnimedProcessBar AnimedProcessBar
 Ops/abar/text UILabel
+Ops/abar/text2 UILabel
 Ops/box UIWidget width=40 height=20
 Ops/left
 Ops/left/gem UISprite
@@ -193,7 +194,7 @@ Ops/lang UIPopupList";
     {
         World.Lua(@"assert(form:SetProgressBar('bar', 0.5, 2) == true)
             assert(form:SetProgressBar('bar', 0.5, 3) == false)
-            assert(form:SetProgressBar('abar', 1, 2, true) == false)
+            assert(form:SetProgressBar('abar', 1, 3, true) == false)
             assert(form:SetProgressBar('abar', 1, 1, true) == true)");
         Assert.Equal(0.5f, Obj("bar").GetComponents<UISlider>()[1].value);
         UISlider slider = Get<UISlider>("abar");
@@ -201,6 +202,15 @@ Ops/lang UIPopupList";
         Assert.InRange(slider.value, 0.01f, 0.99f);
         World.Run(() => slider.value == 1f);
         Assert.Equal(1f, slider.value);
+        Assert.Equal("1/1", Get<UILabel>("abar/text").text);
+
+        // The second bar moves the second slider and label alone.
+        World.Lua("assert(form:SetProgressBar('abar', 0.9, 2, true) == true)");
+        UISlider second = Obj("abar").GetComponents<UISlider>()[1];
+        World.Run(() => second.value == 0.9f);
+        Assert.Equal(0.9f, second.value);
+        Assert.Equal(1f, slider.value);
+        Assert.Equal("0.9/0.9", Get<UILabel>("abar/text2").text);
         Assert.Equal("1/1", Get<UILabel>("abar/text").text);
     }
 
@@ -217,7 +227,7 @@ Ops/lang UIPopupList";
             local l = form:GetLocalPosition('box')
             local s = form:GetGameObjectSize('box')
             assert(p.x == 10 and p.y == 20 and l.x == 10 and l.y == 20)
-            assert(s.w == 80 and s.h == 60)
+            assert(s.w == 40 and s.h == 20)
             form:ExchangeGameObject('gem', 'coin')
             form:SetActive('title', true)
             form:SetAnChors('box', 'title', 1, 2, 3, 4)

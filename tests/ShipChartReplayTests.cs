@@ -65,8 +65,11 @@ public class ShipChartReplayTests
                 World.Lua("form:ReleaseIconGameObject('icon', '1')");
                 Assert.Null(GameObject.Find("S5Hull"));
                 Assert.NotNull(GameObject.Find("icon/S5Gun(Clone)"));
-                World.Lua("form:ReleaseIconGameObject('icon', '2')");
+                // A reused index releases the object that held it.
+                World.Lua("form:SetIconGameObject('icon', form.getGameObject('Ships/S5Engine'), '2', 'model')");
                 Assert.Null(GameObject.Find("S5Gun(Clone)"));
+                World.Lua("form:ReleaseIconGameObject('icon', '2')");
+                Assert.Null(GameObject.Find("S5Engine(Clone)"));
 
                 World.Lua("form:SetShipDragEnable('dock', false)");
                 Assert.False(Get<ShipDragDropItem>("dock").enabled);
@@ -130,6 +133,18 @@ public class ShipChartReplayTests
             Assert.Equal(0.5f, Get<UISlider>("exp").value, 3);
             Assert.Contains("Play sound: AddExp", w.Log.ToString());
             Assert.Equal(2, w.Log.ToString().Split("Play sound: LevelUp").Length - 1);
+
+            // Played again while running, the new animation replaces the first, which never fires.
+            heard.Clear();
+            Listen("Test.S5.Exp3", heard, () => Listen("Test.S5.Exp4", heard, delegate
+            {
+                World.Lua("form:PlayExpAnimation('exp', {startVal = 0, endVal = 0.9, eventName = 'Test.S5.Exp3'}, false, false)");
+                World.Run(() => false, 5);
+                World.Lua("form:PlayExpAnimation('exp', {startVal = 0.1, endVal = 0.4, eventName = 'Test.S5.Exp4'}, false, false)");
+                World.Run(() => false, 60);
+            }));
+            Assert.Equal(0.4, Assert.Single(heard)["endVal"]);
+            Assert.Equal(0.4f, Get<UISlider>("exp").value, 3);
         }
     }
 

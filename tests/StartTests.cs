@@ -105,7 +105,8 @@ public class StartTests
             w.Bundle("ghost", 1, false, "g.bytes", "G");
             string file = w.Bundle("crc", 1, true, "c.bytes", "C");
             w.Bundle("bad", 1, false, "Bad.prefab", "Bad NoSuchScript");
-            Global g = w.Start("runs = (runs or 0) + 1");
+            w.Bundle("ui_form", 1, false, "UI/Form.prefab", Form);
+            Global g = w.Start("runs = (runs or 0) + 1 AddForm('UI/Form.prefab')");
             File.Delete(Path.Combine(w.Dir, "ghost_drd.unity3d"));
             File.AppendAllText(file, "changed");
             AssetBundleManager abm = g.AssetBundleMgr;
@@ -122,6 +123,7 @@ public class StartTests
             Assert.Null(GameObject.Find("MessageBox"));
             World.Run(() => abm != g.AssetBundleMgr && g.AssetBundleMgr.GetObj<TextAsset>("main.lua") != null);
             World.Lua("assert(runs == 2)");
+            Assert.Single(FormManager.Ins().gameObject.GetComponentsInChildren<FormManagerMember>());
             abm = g.AssetBundleMgr;
 
             foreach (string asset in new[] { "g.bytes", "c.bytes" })
@@ -168,14 +170,16 @@ public class StartTests
                 Assert.True(form.activeSelf);
                 World.Lua("form:SetVisible(false, false) form:ShowAlways()");
                 Assert.True(form.activeSelf);
-                World.Lua("form:Close()");
+                World.Lua("form:AddButtonClickEvent('button', 'Test.Closing', { n = { 1, 'x' } }) form:Close()");
                 Assert.True(form.activeSelf);
+                GameObject button = GameObject.Find("button");
+                button.SendMessage("OnClick");
                 World.Run(() => !form.activeSelf);
                 Assert.False(form.activeSelf);
+                Assert.Empty(heard);
 
                 World.Lua("local ok, err = pcall(AddForm) assert(not ok and string.find(err, 'Request 1 param'))");
-                World.Lua("form:Show() form:AddButtonClickEvent('button', 'Test.Closing', { n = { 1, 'x' } }) assert(form:IsNull() == false)");
-                GameObject button = GameObject.Find("button");
+                World.Lua("form:Show() assert(form:IsNull() == false)");
                 button.SendMessage("OnClick");
                 Dictionary<object, object> n = (Dictionary<object, object>)((Dictionary<object, object>)Assert.Single(heard))["n"];
                 Assert.Equal(new object[] { 1.0, "x" }, new[] { n[1.0], n[2.0] });

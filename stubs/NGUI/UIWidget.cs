@@ -42,7 +42,7 @@ public class UIWidget : UIRect
 
     public Vector2 localSize
     {
-        get { return new Vector2(width * transform.localScale.x, height * transform.localScale.y); }
+        get { return new Vector2(width, height); }
     }
 }
 

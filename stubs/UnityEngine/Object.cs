@@ -436,5 +436,10 @@ namespace UnityEngine
         {
             return PlayerLoop.Start(this, routine);
         }
+
+        public void StopAllCoroutines()
+        {
+            PlayerLoop.Stop(this);
+        }
     }
 }

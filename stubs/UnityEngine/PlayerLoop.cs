@@ -94,6 +94,13 @@ namespace UnityEngine
             return c;
         }
 
+        internal static void Stop(MonoBehaviour owner)
+        {
+            foreach (Coroutine c in sRunning)
+                if (c.mOwner == owner)
+                    c.mDone = true;
+        }
+
         private static void Resume()
         {
             foreach (Coroutine c in sRunning.ToArray())
