@@ -178,6 +178,9 @@ public class AssetBundleManager
             if (itr.Current is WWW)
             {
                 Debug.LogError("Cannot use LoadBundleBlocked for 'download when need' resource type, like prefab. ");
+                // The abandoned coroutine took the download slot and this asset's marker.
+                mSameLoading.Remove(assetName);
+                mDownloading = string.Empty;
                 break;
             }
             else if (itr.Current is WaitForEndOfFrame)

@@ -48,6 +48,8 @@ public class StartTests
             Assert.Null(abm.GetObj<TextAsset>("a.txt"));
             Assert.Null(abm.LoadBundleBlocked<TextAsset>("a.txt"));
             Assert.Contains("Cannot use LoadBundleBlocked", w.Log.ToString());
+            g.StartCoroutine(abm.LoadBundle<TextAsset>("a.txt"));
+            Assert.True(World.Run(() => abm.GetObj<TextAsset>("a.txt") != null));
         }
     }
 
