@@ -122,7 +122,7 @@ public class AssetBundleManager
         if (Global.Instance.DebugMode && !Global.Instance.TestAssetBundle)
         {
             var assetPath = SOURCE_PATH + assetName;
-            var TmpObj = UnityEngine.Resources.LoadAssetAtPath(assetPath, typeof(UnityEngine.Object)) as UnityEngine.Object;
+            var TmpObj = UnityEngine.Resources.LoadAssetAtPath(assetPath, typeof(UnityEngine.Object));
             if (TmpObj == null)
                 return false;
             return true;
@@ -280,8 +280,7 @@ public class AssetBundleManager
         Updater.ABUnit item = mABList[assetName];
         string url = mRootUri + item.bundle + "_" + mDeviceAbname + ".unity3d";
         
-        uint crc = 0;
-        crc = item.crc32_drd;
+        uint crc = item.crc32_drd;
 
         bool bIsNeedDownload = !mAssetBundles.ContainsKey(url);
         // Only one bundle download runs at a time, and one load per asset name. The condition is

@@ -27,11 +27,11 @@ public class Updater
         maxversion = 0;
         Dictionary<string, ABUnit> lst = new Dictionary<string, ABUnit>();
 
-        string[] seperated = new string[]{ "\r", "\n" };
-        char[] seperated2 = new char[] { '\t' };
+        string[] lineSeparators = new string[]{ "\r", "\n" };
+        char[] fieldSeparators = new char[] { '\t' };
         // Splitting on both CR and LF with empties removed accepts LF and CRLF files alike.
-        string[] splited = text.Split(seperated, System.StringSplitOptions.RemoveEmptyEntries);
-        foreach (string line in splited)
+        string[] lines = text.Split(lineSeparators, System.StringSplitOptions.RemoveEmptyEntries);
+        foreach (string line in lines)
         {
             if (line == null) 
                 continue;
@@ -44,7 +44,7 @@ public class Updater
 
             // Empty fields are removed, so a row with an empty field has fewer than 8 items and is
             // skipped.
-            string[] items = line.Split(seperated2, StringSplitOptions.RemoveEmptyEntries);
+            string[] items = line.Split(fieldSeparators, StringSplitOptions.RemoveEmptyEntries);
             if (items.Length == 8)
             {
                 ABUnit unit = new ABUnit();
