@@ -414,8 +414,8 @@ public class UIOperater
             if (animation)
             {
                 //可能会有多个进度改变
-                AnimedProcessBar[] objs = go.GetComponents<AnimedProcessBar>();
-                if (objs.Length == 0)
+                AnimedProcessBar[] bars = go.GetComponents<AnimedProcessBar>();
+                if (bars.Length == 0)
                 {
                     PushToLua.Push(lua, false);
                     return 1;
@@ -423,27 +423,27 @@ public class UIOperater
                 // An index larger than the component count returns false. An index of 0 or less
                 // passes this check and then fails when indexing the array, which becomes a Lua
                 // error.
-                if (objs.Length < index)
+                if (bars.Length < index)
                 {
                     PushToLua.Push(lua, false);
                     return 1;
                 }
 
                 // The second argument is 0, and "{0}/{1}" is the label format handed to the bar.
-                objs[index - 1].setTargetValue((float)value, 0f, "{0}/{1}");
+                bars[index - 1].setTargetValue((float)value, 0f, "{0}/{1}");
 
                 PushToLua.Push(lua, true);
             }
             else
             {
                 //可能会有多个进度改变
-                UISlider[] obj = go.GetComponents<UISlider>();
-                if (obj.Length == 0)
+                UISlider[] sliders = go.GetComponents<UISlider>();
+                if (sliders.Length == 0)
                 {
                     PushToLua.Push(lua, false);
                     return 1;
                 }
-                if (obj.Length < index)
+                if (sliders.Length < index)
                 {
                     PushToLua.Push(lua, false);
                     return 1;
@@ -451,7 +451,7 @@ public class UIOperater
 
                 // NGUI slider values are fractions from 0 to 1, so scripts pass 0.5 for half, not
                 // 50.
-                obj[index - 1].value = (float)value; //NGUI, 百分比
+                sliders[index - 1].value = (float)value; //NGUI, 百分比
                 
 				PushToLua.Push(lua, true);
             }
@@ -701,11 +701,11 @@ public class UIOperater
     /// Not tied to the object's lifetime. If the object is destroyed during the delay, GetComponent
     /// on it throws when the coroutine resumes.
     /// </summary>
-    static System.Collections.IEnumerator DelayEnableOrDisableButton(GameObject obj, bool b, float delay)
+    static System.Collections.IEnumerator DelayEnableOrDisableButton(GameObject obj, bool enable, float delay)
     {
         yield return new WaitForSeconds(delay);
         UIButton btn = obj.GetComponent<UIButton>();
-        btn.isEnabled = b;
+        btn.isEnabled = enable;
     }
 
     //处理按钮点击
@@ -754,9 +754,9 @@ public class UIOperater
             }
             // This is the same dictionary that was stored at registration, so "Text" stays in it
             // and is sent again on later clicks.
-            Dictionary<object, object> tt = (Dictionary<object, object>)ObjectUserData.Get(go)["EvtData"];
-            tt["Text"] = array;
-            ObjectUserData.Get(go)["EvtData"] = tt;
+            Dictionary<object, object> evtData = (Dictionary<object, object>)ObjectUserData.Get(go)["EvtData"];
+            evtData["Text"] = array;
+            ObjectUserData.Get(go)["EvtData"] = evtData;
             EventManager.Fire(ObjectUserData.GetString(go, "ClickEvent"), new object[] { ObjectUserData.Get(go)["EvtData"] });
         }
         else
@@ -1469,12 +1469,11 @@ public class UIOperater
         {
             // The new object is created at the scene root with no parent. The Lua side receives it
             // as light userdata and is responsible for attaching or destroying it.
-            GameObject shipOject = new GameObject();
-            shipOject.name = "Ship";
+            GameObject shipObject = new GameObject();
+            shipObject.name = "Ship";
 
-            ShipObject obj = shipOject.AddComponent<ShipObject>();
-            bool vs = obj.initBody(hull);
-            if (vs == false)
+            ShipObject obj = shipObject.AddComponent<ShipObject>();
+            if (!obj.initBody(hull))
             {
                 throw new Exception("Error when initBody: maybe resource not exist!");
             }
@@ -1486,7 +1485,7 @@ public class UIOperater
                 obj.addPart(part.Value as string);
             }
 
-            lua.PushLightUserData(shipOject);
+            lua.PushLightUserData(shipObject);
         }
         catch(Exception ex)
         {
@@ -1672,18 +1671,18 @@ public class UIOperater
         GameObject formObj = lua.ToUserData(-1) as GameObject;
         lua.Pop(1);
 
-        double framnk = lua.ToNumber(2);
+        double dir = lua.ToNumber(2);
         float duration = (float)lua.ToNumber(3);
 
         // 1 or more scrolls left to right; anything lower, including nil read as 0, scrolls right
         // to left.
-        FackScrollAnime.Direction direction = framnk >= 1 ? FackScrollAnime.Direction.Left2Right : FackScrollAnime.Direction.Right2Left;
+        FackScrollAnime.Direction direction = dir >= 1 ? FackScrollAnime.Direction.Left2Right : FackScrollAnime.Direction.Right2Left;
 
         try
         {
             FackScrollAnime fs = formObj.GetComponent<FackScrollAnime>();
             if (fs == null) throw new Exception("UIOperater.PlayScrollAnimation: no FackScrollAnime component");
-            formObj.GetComponent<FackScrollAnime>().Play(direction, duration);
+            fs.Play(direction, duration);
         }
         catch (Exception ex)
         {
@@ -1957,7 +1956,7 @@ public class UIOperater
         return 0;
     }
 
-    static System.Collections.IEnumerator DelayShow(GameObject obj, float delay)
+    static System.Collections.IEnumerator DelayDestroy(GameObject obj, float delay)
     {
         yield return new WaitForSeconds(delay);
         if (obj)
@@ -1995,12 +1994,11 @@ public class UIOperater
             // elsewhere does not affect where it starts.
             go.transform.localPosition = start;
             Vector3 end = new Vector3(x2, y2, 0f);
-            TweenPosition tp = go.GetComponent<TweenPosition>();
 
             go.SetActive(true);
             TweenPosition.Begin(go, duration, end);
             // The coroutine runs delayShow plus duration seconds after the tween starts.
-            FormManager.Ins().StartCoroutine(DelayShow(go, delayShow + duration));
+            FormManager.Ins().StartCoroutine(DelayDestroy(go, delayShow + duration));
         }
         catch (Exception ex)
         {
@@ -2081,10 +2079,10 @@ public class UIOperater
         string gameObjectName = lua.ToString(2);
         float duration = (float)lua.ToNumber(3);
         float alpha = (float)lua.ToNumber(4);
-        bool b = true;
+        bool enable = true;
         if (lua.GetTop() >= 5)
         {
-            b = lua.ToBoolean(5);
+            enable = lua.ToBoolean(5);
         }
 
         GameObject go = getChildObject(formObj, gameObjectName);
@@ -2111,8 +2109,8 @@ public class UIOperater
         tweenAlpha.animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(0.5f, 1f, 0f, 1f), new Keyframe(1f, 0f, 0f, 1f));
         // When the flicker is turned off, the alpha is first reset to fully visible, so the object
         // does not stay stuck at a dimmed value.
-        if (!b) tweenAlpha.value = 1.0f;
-        tweenAlpha.enabled = b;
+        if (!enable) tweenAlpha.value = 1.0f;
+        tweenAlpha.enabled = enable;
 
         return 0;
     }
@@ -2274,35 +2272,35 @@ public class UIOperater
         }
         else
         {
-            MemoryStream output = new MemoryStream(www.bytes);
-            byte[] buffer2 = new byte[0];
-            using (GZipStream gz = new GZipStream(output, CompressionMode.Decompress))
+            MemoryStream msInput = new MemoryStream(www.bytes);
+            byte[] ungzip_buffer = new byte[0];
+            using (GZipStream gz = new GZipStream(msInput, CompressionMode.Decompress))
             {
                 byte[] buffer = new byte[1024];
-                int num = -1;
+                int nRead = -1;
                 // The stream is rewound to the start before the first read so that GZipStream sees
                 // the whole gzip header. The MemoryStream was built from the downloaded bytes, so
                 // this is the position it should already be at.
-                output.Seek(0L, SeekOrigin.Begin);
+                msInput.Seek(0, SeekOrigin.Begin);
                 // The loop reads 1024-byte chunks until Read returns 0, which marks the end of the
                 // decompressed data. The last pass grows the buffer by 0, so it adds nothing. For
                 // example, 2500 output bytes arrive as reads of 1024, 1024, 452 and 0, and the
                 // buffer grows to 1024, 2048, 2500 and stays at 2500.
-                while (num != 0)
+                while (nRead != 0)
                 {
-                    num = gz.Read(buffer, 0, buffer.Length);
+                    nRead = gz.Read(buffer, 0, buffer.Length);
 
-                    int oldLen = buffer2.Length;
+                    int oldLen = ungzip_buffer.Length;
                     // Resizing on every chunk copies the whole buffer each time. The cost grows
                     // with the square of the output size, so a 1 MB replay means about 1000
                     // ever-larger copies.
-                    System.Array.Resize(ref buffer2, oldLen + num);
-                    System.Array.Copy(buffer, 0, buffer2, oldLen, num);
+                    System.Array.Resize(ref ungzip_buffer, oldLen + nRead);
+                    System.Array.Copy(buffer, 0, ungzip_buffer, oldLen, nRead);
                 }
             }
             // The decompressed bytes are treated as UTF-8 text. A replay that is not valid UTF-8
             // gets replacement characters rather than raising an error.
-            map["data"] = System.Text.Encoding.UTF8.GetString(buffer2);
+            map["data"] = System.Text.Encoding.UTF8.GetString(ungzip_buffer);
             map["type"] = type;
         }
         // The event is fired on both the failure path and the success path, so listeners always
@@ -2352,7 +2350,7 @@ public class UIOperater
         GameObject go = getChildObject(formObj, gameObjectName);
 
         // The close animation plays in reverse and disables the object when it finishes.
-        ActiveAnimation anim = ActiveAnimation.Play(go.GetComponent<Animation>(), null,
+        ActiveAnimation.Play(go.GetComponent<Animation>(), null,
             AnimationOrTween.Direction.Reverse, AnimationOrTween.EnableCondition.DoNothing, AnimationOrTween.DisableCondition.DisableAfterReverse);
 
         return 0;
@@ -2383,7 +2381,7 @@ public class UIOperater
 
         try
         {
-            ExpAnimed objs = go.GetComponent<ExpAnimed>();
+            ExpAnimed expAnime = go.GetComponent<ExpAnimed>();
         }
         catch (Exception ex)
         {
@@ -2405,8 +2403,8 @@ public class UIOperater
         // The optional argument 6 names a slider object that is passed to the animation.
         if(lua.GetTop() >= 6)
         {
-            string gameObjectName1 = lua.ToString(6);
-            slider = getChildObject(formObj, gameObjectName1);
+            string sliderName = lua.ToString(6);
+            slider = getChildObject(formObj, sliderName);
         }
         
         LuaRunner.Assert(lua, lua.Type(3) == LuaType.LUA_TTABLE, "table expected.");
@@ -2453,8 +2451,8 @@ public class UIOperater
 
         try
         {
-            UIPopupList objs = go.GetComponent<UIPopupList>();
-            objs.AddItem(language);
+            UIPopupList popupList = go.GetComponent<UIPopupList>();
+            popupList.AddItem(language);
         }
         catch (Exception ex)
         {
@@ -2482,8 +2480,8 @@ public class UIOperater
 
         try
         {
-            UIPopupList objs = go.GetComponent<UIPopupList>();
-            objs.value = language;
+            UIPopupList popupList = go.GetComponent<UIPopupList>();
+            popupList.value = language;
         }
         catch (Exception ex)
         {
