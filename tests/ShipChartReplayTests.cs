@@ -15,9 +15,9 @@ public class ShipChartReplayTests
     static World Open()
     {
         World w = new World();
-        w.Bundle("ui_s5", 1, false, "UI/S5.prefab", Form);
+        w.Bundle("ui_chart", 1, false, "UI/Chart.prefab", Form);
         w.Start("");
-        World.Lua("form = AddForm('UI/S5.prefab')");
+        World.Lua("form = AddForm('UI/Chart.prefab')");
         return w;
     }
 
@@ -49,27 +49,27 @@ public class ShipChartReplayTests
     {
         string dir = Path.Combine(AppContext.BaseDirectory, "Resources", "Ships");
         Directory.CreateDirectory(dir);
-        string[] models = { "S5Hull", "S5Gun", "S5Engine" };
+        string[] models = { "TestHull", "TestGun", "TestEngine" };
         foreach (string m in models)
             File.WriteAllText(Path.Combine(dir, m + ".prefab"), m + "\n");
         try
         {
             using (World w = Open())
             {
-                World.Lua("ship = form.getShipGameObject('S5Hull', {'S5Gun', 'S5Engine'})\n"
+                World.Lua("ship = form.getShipGameObject('TestHull', {'TestGun', 'TestEngine'})\n"
                     + "form:SetIconGameObject('icon', ship, '1')\n"
-                    + "form:SetIconGameObject('icon', form.getGameObject('Ships/S5Gun'), '2', 'model')");
-                Assert.NotNull(GameObject.Find("icon/Ship/S5Hull/S5Gun"));
-                Assert.NotNull(GameObject.Find("icon/Ship/S5Hull/S5Engine"));
-                Assert.NotNull(GameObject.Find("icon/S5Gun(Clone)"));
+                    + "form:SetIconGameObject('icon', form.getGameObject('Ships/TestGun'), '2', 'model')");
+                Assert.NotNull(GameObject.Find("icon/Ship/TestHull/TestGun"));
+                Assert.NotNull(GameObject.Find("icon/Ship/TestHull/TestEngine"));
+                Assert.NotNull(GameObject.Find("icon/TestGun(Clone)"));
                 World.Lua("form:ReleaseIconGameObject('icon', '1')");
-                Assert.Null(GameObject.Find("S5Hull"));
-                Assert.NotNull(GameObject.Find("icon/S5Gun(Clone)"));
+                Assert.Null(GameObject.Find("TestHull"));
+                Assert.NotNull(GameObject.Find("icon/TestGun(Clone)"));
                 // A reused index releases the object that held it.
-                World.Lua("form:SetIconGameObject('icon', form.getGameObject('Ships/S5Engine'), '2', 'model')");
-                Assert.Null(GameObject.Find("S5Gun(Clone)"));
+                World.Lua("form:SetIconGameObject('icon', form.getGameObject('Ships/TestEngine'), '2', 'model')");
+                Assert.Null(GameObject.Find("TestGun(Clone)"));
                 World.Lua("form:ReleaseIconGameObject('icon', '2')");
-                Assert.Null(GameObject.Find("S5Engine(Clone)"));
+                Assert.Null(GameObject.Find("TestEngine(Clone)"));
 
                 World.Lua("form:SetShipDragEnable('dock', false)");
                 Assert.False(Get<ShipDragDropItem>("dock").enabled);
@@ -90,9 +90,9 @@ public class ShipChartReplayTests
     {
         using (World w = Open())
         {
-            World.Lua("local ok, err = pcall(form.getShipGameObject, 'S5None', {})\n"
+            World.Lua("local ok, err = pcall(form.getShipGameObject, 'TestNone', {})\n"
                 + "assert(not ok and string.find(err, 'initBody', 1, true))\n"
-                + "assert(not pcall(form.getGameObject, 'Ships/S5None'))\n"
+                + "assert(not pcall(form.getGameObject, 'Ships/TestNone'))\n"
                 + "ok, err = pcall(form.SetIconGameObject, form, 'plain', form.GameObject, '1')\n"
                 + "assert(not ok and string.find(err, 'RenderUITarget is not exists', 1, true))\n"
                 + "assert(not pcall(form.ReleaseIconGameObject, form, 'plain', '1'))\n"
@@ -108,11 +108,11 @@ public class ShipChartReplayTests
             UISlider bar = Get<UISlider>("bar");
             List<float> values = new List<float>();
             List<Dictionary<object, object>> heard = new List<Dictionary<object, object>>();
-            Listen("Test.S5.Exp", heard, delegate
+            Listen("Test.Chart.Exp", heard, delegate
             {
-                // As the first commit wrote it, SetExpProgressBar only looks the component up.
-                World.Lua("form:SetExpProgressBar('exp', 1, 0.5, 2.25, 0, 0, true, 'Test.S5.Exp')\n"
-                    + "form:PlayExpAnimation('exp', {startVal = 0.5, endVal = 2.25, eventName = 'Test.S5.Exp'}, true, false, 'bar')");
+                // SetExpProgressBar only looks the component up.
+                World.Lua("form:SetExpProgressBar('exp', 1, 0.5, 2.25, 0, 0, true, 'Test.Chart.Exp')\n"
+                    + "form:PlayExpAnimation('exp', {startVal = 0.5, endVal = 2.25, eventName = 'Test.Chart.Exp'}, true, false, 'bar')");
                 Assert.True(World.Run(delegate { values.Add(bar.value); return heard.Count > 0; }));
             });
             Assert.Equal(2.25, Assert.Single(heard)["endVal"]);
@@ -125,9 +125,9 @@ public class ShipChartReplayTests
 
             // Without a slider it plays on its own; only the add-experience sound is asked for.
             heard.Clear();
-            Listen("Test.S5.Exp2", heard, delegate
+            Listen("Test.Chart.Exp2", heard, delegate
             {
-                World.Lua("form:PlayExpAnimation('exp', {startVal = 3.2, endVal = 3.5, eventName = 'Test.S5.Exp2'}, false, true)");
+                World.Lua("form:PlayExpAnimation('exp', {startVal = 3.2, endVal = 3.5, eventName = 'Test.Chart.Exp2'}, false, true)");
                 Assert.True(World.Run(() => heard.Count > 0));
             });
             Assert.Equal(0.5f, Get<UISlider>("exp").value, 3);
@@ -136,11 +136,11 @@ public class ShipChartReplayTests
 
             // Played again while running, the new animation replaces the first, which never fires.
             heard.Clear();
-            Listen("Test.S5.Exp3", heard, () => Listen("Test.S5.Exp4", heard, delegate
+            Listen("Test.Chart.Exp3", heard, () => Listen("Test.Chart.Exp4", heard, delegate
             {
-                World.Lua("form:PlayExpAnimation('exp', {startVal = 0, endVal = 0.9, eventName = 'Test.S5.Exp3'}, false, false)");
+                World.Lua("form:PlayExpAnimation('exp', {startVal = 0, endVal = 0.9, eventName = 'Test.Chart.Exp3'}, false, false)");
                 World.Run(() => false, 5);
-                World.Lua("form:PlayExpAnimation('exp', {startVal = 0.1, endVal = 0.4, eventName = 'Test.S5.Exp4'}, false, false)");
+                World.Lua("form:PlayExpAnimation('exp', {startVal = 0.1, endVal = 0.4, eventName = 'Test.Chart.Exp4'}, false, false)");
                 World.Run(() => false, 60);
             }));
             Assert.Equal(0.4, Assert.Single(heard)["endVal"]);
