@@ -71,7 +71,6 @@ public class FormManagerMember : MonoBehaviour
     public void Show(Dictionary<string, string> param)
     {
         mParams = param;
-        IsClosing = mDestroying;
         setVisible(true, false);
     }
 
@@ -80,6 +79,7 @@ public class FormManagerMember : MonoBehaviour
         Animation anim = GetComponent<Animation>();
         if (show)
         {
+            IsClosing = mDestroying;
             gameObject.SetActive(true);
             if (playAnime && anim != null)
                 ActiveAnimation.Play(anim, null, AnimationOrTween.Direction.Forward, AnimationOrTween.EnableCondition.EnableThenPlay, AnimationOrTween.DisableCondition.DoNotDisable);

@@ -180,15 +180,20 @@ public class StartTests
                 Assert.False(form.activeSelf);
                 Assert.Empty(heard);
 
-                World.Lua("local ok, err = pcall(AddForm) assert(not ok and string.find(err, 'Request 1 param'))");
-                World.Lua("form:Show() assert(form:IsNull() == false)");
+                World.Lua("form:SetVisible(true, false)");
                 button.SendMessage("OnClick");
-                Dictionary<object, object> n = (Dictionary<object, object>)((Dictionary<object, object>)Assert.Single(heard))["n"];
+                Assert.Single(heard);
+
+                World.Lua("local ok, err = pcall(AddForm) assert(not ok and string.find(err, 'Request 1 param'))");
+                World.Lua("form:Close() form:Show() assert(form:IsNull() == false)");
+                button.SendMessage("OnClick");
+                Assert.Equal(2, heard.Count);
+                Dictionary<object, object> n = (Dictionary<object, object>)((Dictionary<object, object>)heard[1])["n"];
                 Assert.Equal(new object[] { 1.0, "x" }, new[] { n[1.0], n[2.0] });
                 World.Lua("form:CloseAlways()");
                 Assert.True(form.GetComponent<FormManagerMember>().IsClosing);
                 button.SendMessage("OnClick");
-                Assert.Single(heard);
+                Assert.Equal(2, heard.Count);
                 World.Run(() => form == null);
                 World.Lua("assert(form:IsNull() == true)");
             }
